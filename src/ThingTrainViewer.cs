@@ -28,7 +28,7 @@ public class ThingTrainViewer : Thing
 	double manual_maxTEbeforeslipping, double manual_WaterConsumed0, double length, int numcomponents)
 	{
 		m_name = name;
-		m_thingtype = "train"; 
+		m_type = "train"; 
 		
 		m_Wlb = weightlb;
 		m_Wtons = weighttons;
