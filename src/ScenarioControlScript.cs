@@ -1551,6 +1551,10 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 m_intnodetypes[nnode] = NODE_SY;
             }            
+            else if(noderec.m_nodetype.Equals("SZ"))
+            {
+                m_intnodetypes[nnode] = NODE_SZ;
+            }
             else
             {
                 retvalue = "Error: unknown nodetype: " + noderec.m_nodetype;
@@ -2803,12 +2807,12 @@ public class ScenarioControlScript : MonoBehaviour {
         if(h1 > h0)
         {
             // Wraparound case going up, for example h0 = 10, h1 = 350: h0 becomes 370 and the
-            // result runs from 350 towards 370, reaching 360 at f = 0.5; the result can leave
+            // result runs from 370 down to 350, reaching 360 at f = 0.5; the result can leave
             // 0..360.
             if(dif > 180)
             {
                 h0 = h0 + 360;
-                hc = h1 + f * (h0 - h1);
+                hc = h0 + f * (h1 - h0);
             }
             else
             {
@@ -2817,16 +2821,16 @@ public class ScenarioControlScript : MonoBehaviour {
         }
         else
         {
-            // Wraparound case going down, for example h0 = 350, h1 = 10: h1 becomes 370, and hc =
-            // 350 + f * (-340) is worked from the original difference.
+            // Wraparound case going down, for example h0 = 350, h1 = 10: h1 becomes 370, and the
+            // result runs from 350 up to 370.
             if(h0 - h1 > 180)
             {
                 h1 = h1 + 360;
-                hc = h0 + f * dif;
+                hc = h0 + f * (h1 - h0);
             }
             else
             {
-                hc = h1 + f * (h0 - h1);
+                hc = h0 + f * (h1 - h0);
             }
         }
         return hc;
@@ -3908,9 +3912,9 @@ public class ScenarioControlScript : MonoBehaviour {
                     {
                         KeyFrame kf2 = m_keyframes[(int)m_currentkeyframe + 1];
                         double rotation2 = kf2.m_nodes[nnodeh, KeyFrame.HEADING];
-                        // The fraction passed here is k (1.0), so this gives the next keyframe's
-                        // heading, not the heading at the current centisecond.
-                        thingheading = getInterpHeading(rotation1, rotation2, k);
+                        // The fraction is the centiseconds into the keyframe, as in
+                        // updateViewpoints.
+                        thingheading = getInterpHeading(rotation1, rotation2, m_currentCentisecondsIntoKeyframe / 100.0);
                     }
                     else
                     {

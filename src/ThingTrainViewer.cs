@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class ThingTrainViewer : Thing
@@ -44,6 +45,23 @@ public class ThingTrainViewer : Thing
 	}
 	
 	public static bool m_useRoutes = false;
+	
+	/// <summary>
+	/// The front starts at the route's start with the vehicles behind it, standing, scales 1; the
+	/// heading is the route's first.
+	/// </summary>
+	public override void initialiseStateManual(List<KeyFrame> keyframes, NodeTable nodetable)
+	{
+		m_statevmanual = new double[10];
+		m_statevmanual[3] = m_trainroute.m_arcs[0].m_heading;
+		m_trainstatevmanual = new double[m_numcomponents, 23];
+		for(int i = 0; i < m_numcomponents; i++)
+		{
+			m_trainstatevmanual[i,5] = 1;
+			m_trainstatevmanual[i,6] = 1;
+			m_trainstatevmanual[i,7] = 1;
+		}
+	}
 	
 	/// <summary>
 	/// Advances the manually driven train by one step of dt: works out tractive effort, brake and
