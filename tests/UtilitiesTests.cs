@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using Xunit;
 
-[assembly: CollectionBehavior(DisableTestParallelization = true)]
-
 public class UtilitiesTests
 {
 	[Theory]
