@@ -56,9 +56,12 @@ public class HostSession
 		return run("screen");
 	}
 
+	/// <summary>
+	/// Opens the scenario list (its button shows the last choice) and picks the scenario.
+	/// </summary>
 	public void open(string scenario)
 	{
-		run("click Select a scenario", "click " + scenario, "frames 10");
+		run("click " + member<string>("m_selectedscenario"), "click " + scenario, "frames 10");
 	}
 
 	public ScenarioControlScript script { get { return m_host.m_script; } }
