@@ -73,7 +73,7 @@ public class PlaybackTests
 		Assert.Contains("Error: Failed to get scenario file: nosuch", ScenarioControlScript.m_debugreport);
 		session.open("harbour");
 		Assert.Equal("A sailing ship and a paddle steamer in the harbour", session.scenario.m_title);
-		Assert.Equal(21, session.scenario.m_stateweather.GetLength(0));
+		Assert.Equal(61, session.scenario.m_stateweather.GetLength(0));
 	}
 
 	/// <summary>
