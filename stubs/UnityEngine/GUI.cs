@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's immediate-mode GUI: each call records its control for the
 // host's text screen. Button returns true when the host has a click waiting for its text or
 // texture name; HorizontalSlider returns the host's value for that slider (by its order in the
-// frame), else the value it was given.
+// frame), kept within the slider's range, else the value it was given.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -99,7 +99,7 @@ namespace UnityEngine
 			if(sliderValues.TryGetValue(m_sliders, out v))
 			{
 				sliderValues.Remove(m_sliders);
-				value = v;
+				value = System.Math.Max(leftValue, System.Math.Min(rightValue, v));
 			}
 			GUIControl c = record("Slider", position, "#" + m_sliders + " " + leftValue + ".." + rightValue);
 			c.value = value;
