@@ -70,7 +70,8 @@ public class ScenarioHost
 			else if(field.FieldType == typeof(GameObject) && field.Name.StartsWith("m_prefab"))
 			{
 				GameObject prefab = new GameObject(field.Name.Substring("m_prefab".Length));
-				prefab.AddComponent<ParticleEmitter>();
+				// emitting only from Play on
+				prefab.AddComponent<ParticleEmitter>().enabled = false;
 				prefab.AddComponent<ParticleAnimator>();
 				prefab.AddComponent<ParticleRenderer>();
 				field.SetValue(m_script, prefab);

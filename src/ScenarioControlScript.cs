@@ -550,6 +550,7 @@ public class ScenarioControlScript : MonoBehaviour {
             }
 
             double minvisibility = 1000000;
+            m_canShowFog = false;
             for (int nkf = 0; nkf < m_scenario.m_keyframes.Count; nkf++)
             {
                 if (minvisibility > m_scenario.m_stateweather[nkf, 2])
@@ -3597,6 +3598,7 @@ public class ScenarioControlScript : MonoBehaviour {
                             {
                                 m_selectedviewpointlistname = m_viewpoints[i].m_listname;
                                 m_editingviewpointlistbox = false;
+                                m_viewpoints[m_camptr].m_camera.enabled = false;
                                 m_viewpoints[i].m_camera.enabled = true;
                                 m_currentcamera = m_viewpoints[i].m_camera;
                                 m_currentviewpoint = m_viewpoints[i];
