@@ -183,7 +183,7 @@ public class ScenarioHost
 				case "quit":
 					return false;
 				default:
-					m_out.WriteLine("Commands: frames N, click TEXT, slider I VALUE, key K [N], drag left|right|middle|both DX DY, scroll V, screen, nodes, quit");
+					m_out.WriteLine("Commands: frames N, click TEXT [#N], slider I VALUE, key K [N], drag left|right|middle|both DX DY, scroll V, screen, nodes, quit");
 					break;
 			}
 		}

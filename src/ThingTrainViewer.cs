@@ -47,8 +47,8 @@ public class ThingTrainViewer : Thing
 	public static bool m_useRoutes = false;
 	
 	/// <summary>
-	/// The front starts at the route's start with the vehicles behind it, standing, scales 1; the
-	/// heading is the route's first.
+	/// The front starts at the route's start with the vehicles behind it, standing, scales 1, a
+	/// tender where keyframe 0 puts it; the heading is the route's first.
 	/// </summary>
 	public override void initialiseStateManual(List<KeyFrame> keyframes, NodeTable nodetable)
 	{
@@ -60,6 +60,13 @@ public class ThingTrainViewer : Thing
 			m_trainstatevmanual[i,5] = 1;
 			m_trainstatevmanual[i,6] = 1;
 			m_trainstatevmanual[i,7] = 1;
+			int ntender = m_thingcomponents[i].m_nnode_tenderrotation;
+			if(ntender > -1)
+			{
+				m_trainstatevmanual[i,14] = keyframes[0].m_nodes[ntender, KeyFrame.TX];
+				m_trainstatevmanual[i,15] = keyframes[0].m_nodes[ntender, KeyFrame.TY];
+				m_trainstatevmanual[i,16] = -keyframes[0].m_nodes[ntender, KeyFrame.TZ];
+			}
 		}
 	}
 	

@@ -1,7 +1,8 @@
 // Stand-in for the Unity engine's immediate-mode GUI: each call records its control for the
 // host's text screen. Button returns true when the host has a click waiting for its text or
-// texture name; HorizontalSlider returns the host's value for that slider (by its order in the
-// frame), kept within the slider's range, else the value it was given.
+// texture name (or for the Nth button of that name); HorizontalSlider returns the host's value
+// for that slider (by its order in the frame), kept within the slider's range, else the value it
+// was given.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -41,6 +42,7 @@ namespace UnityEngine
 		public static List<string> clicks = new List<string>();
 		public static Dictionary<int, float> sliderValues = new Dictionary<int, float>();
 		private static int m_sliders;
+		private static Dictionary<string, int> m_drawn = new Dictionary<string, int>();
 
 		/// <summary>
 		/// The host calls this before each OnGUI: the controls of the last frame are forgotten.
@@ -49,6 +51,7 @@ namespace UnityEngine
 		{
 			controls.Clear();
 			m_sliders = 0;
+			m_drawn.Clear();
 		}
 
 		private static GUIControl record(string kind, Rect rect, string text)
@@ -61,10 +64,16 @@ namespace UnityEngine
 			return c;
 		}
 
+		/// <summary>
+		/// A click waiting for "TEXT #N" is for the Nth button of the frame showing TEXT.
+		/// </summary>
 		public static bool Button(Rect position, string text)
 		{
 			record("Button", position, text);
-			return clicks.Remove(text);
+			int n;
+			m_drawn.TryGetValue(text, out n);
+			m_drawn[text] = ++n;
+			return clicks.Remove(text) || clicks.Remove(text + " #" + n);
 		}
 
 		public static bool Button(Rect position, Texture2D image)
