@@ -101,10 +101,6 @@ namespace UnityEngine
 			this.url = url;
 			m_frame = Time.frameCount;
 			string path = url.StartsWith("file:///") ? url.Substring("file:///".Length) : Path.Combine(siteFolder, url);
-			if(url.StartsWith("file:///") && !Path.IsPathRooted(path) && File.Exists("/" + path))
-			{
-				path = "/" + path;
-			}
 			try
 			{
 				byte[] bytes = File.ReadAllBytes(path);

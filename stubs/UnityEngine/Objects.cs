@@ -35,7 +35,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>
-		/// Detaches a GameObject from its parent, or removes a component from its GameObject.
+		/// Detaches a GameObject from its parent: it leaves the scene.
 		/// </summary>
 		public static void Destroy(Object obj)
 		{
@@ -43,12 +43,6 @@ namespace UnityEngine
 			if(go != null)
 			{
 				go.transform.parent = null;
-				go.destroyed = true;
-			}
-			Component c = obj as Component;
-			if(c != null && c.gameObject != null)
-			{
-				c.gameObject.components.Remove(c);
 			}
 		}
 	}
@@ -106,8 +100,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static int waitingCoroutines { get { return m_waiting.Count; } }
-
 		/// <summary>
 		/// Forgets every waiting coroutine, as when the engine unloads a scene.
 		/// </summary>
@@ -139,7 +131,6 @@ namespace UnityEngine
 		public Transform transform;
 		internal List<Component> components = new List<Component>();
 		public bool activeSelf = true;
-		internal bool destroyed;
 
 		public GameObject() : this("New Game Object")
 		{
@@ -238,8 +229,6 @@ namespace UnityEngine
 				}
 			}
 		}
-
-		public int childCount { get { return m_children.Count; } }
 
 		public Transform GetChild(int i)
 		{
