@@ -131,7 +131,6 @@ public class ScenarioLoader
 				break;
 		}
 		setFields(thing, e);
-		thing.m_scenario = scenario;
 		ThingNavalViewer naval = thing as ThingNavalViewer;
 		if(naval != null && e.Element("shipattributes") != null)
 		{
