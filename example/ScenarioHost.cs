@@ -1,9 +1,11 @@
 // The host: a console program that does the engine's part for ScenarioControlScript. It builds the
 // scene's blank placeholders, calls Start, then each frame Update, the waiting coroutines and
-// OnGUI, and takes the user's clicks, slider values, keys, drags and scrolls from standard input.
+// OnGUI (a layout pass, then the input pass), and takes the user's clicks, slider values, keys,
+// drags and scrolls from standard input.
 //   dotnet run --project example [-- --webplayer SITEFOLDER]
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
@@ -105,6 +107,24 @@ public class ScenarioHost
 		Time.deltaTime = FRAME_SECONDS;
 		call("Update");
 		MonoBehaviour.runCoroutines();
+		// As the engine does: a layout pass that receives no input, then the pass for the input.
+		List<string> clicks = GUI.clicks;
+		Dictionary<int, float> sliders = GUI.sliderValues;
+		HashSet<KeyCode> keys = Input.keys;
+		Dictionary<string, float> axes = Input.axes;
+		bool[] buttons = Input.mouseButtons;
+		GUI.clicks = new List<string>();
+		GUI.sliderValues = new Dictionary<int, float>();
+		Input.keys = new HashSet<KeyCode>();
+		Input.axes = new Dictionary<string, float>();
+		Input.mouseButtons = new bool[3];
+		GUI.beginFrame();
+		call("OnGUI");
+		GUI.clicks = clicks;
+		GUI.sliderValues = sliders;
+		Input.keys = keys;
+		Input.axes = axes;
+		Input.mouseButtons = buttons;
 		GUI.beginFrame();
 		call("OnGUI");
 	}

@@ -65,6 +65,17 @@ public class PlaybackTests
 	}
 
 	[Fact]
+	public void seekingWhilePlayingPausesAtTheSliderTime()
+	{
+		HostSession session = new HostSession();
+		session.open("river");
+		session.run("click Play", "frames 50", "slider 0 1125", "frames 50");
+		Assert.Equal("1850-06-01 10:00:10.00", session.control("1850"));
+		Assert.Equal(134.95, session.node(1).position.x, 2);
+		Assert.Equal(134.95, session.node(1).position.z, 2);
+	}
+
+	[Fact]
 	public void missingScenarioIsReportedAndTheViewerCarriesOn()
 	{
 		HostSession session = new HostSession();
