@@ -1414,6 +1414,7 @@ public class ScenarioControlScript : MonoBehaviour {
             if (m_runningmode == MODE_RUNNING)
             {
                 m_runningmode = MODE_PAUSED;
+                m_showPlay = true;
             }
         }
         else
@@ -2978,6 +2979,7 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 this.setCurrentTime(m_stopTime);
                 m_runningmode = MODE_PAUSED;  //stop the clock!
+                m_showPlay = true;
             }
             else
             {
@@ -3990,6 +3992,8 @@ public class ScenarioControlScript : MonoBehaviour {
             m_runbaseTime = new DTime(m_currentTime);
             setEnabledSmokeForThings(true);
             setEnabledWakeForThings(true);
+            setActiveSmokeForThings(m_showSmoke);
+            setActiveWakeForThings(m_showWake);
         }
         else if(m_runningmode == MODE_PAUSED) //paused so start running
         {
@@ -4007,12 +4011,13 @@ public class ScenarioControlScript : MonoBehaviour {
     }
 
     /// <summary>
-    /// Stop hides smoke and wake objects completely, while pause only stops their emitters; the
-    /// time returns to the start.
+    /// Stop hides smoke and wake objects completely until Play shows them again, while pause only
+    /// stops their emitters; the time returns to the start.
     /// </summary>
     private void OnStop()
     {
         m_runningmode = MODE_STOPPED;
+        m_showPlay = true;
 
         setActiveSmokeForThings(false);
         setActiveWakeForThings(false);
@@ -4043,6 +4048,7 @@ public class ScenarioControlScript : MonoBehaviour {
         if(this.m_runningmode == MODE_RUNNING)
         {
             m_runningmode = MODE_PAUSED;
+            m_showPlay = true;
         }
         DTime wstime;
         double xposition = m_timeslidervalue / m_NTIMESLIDERSTEPS;

@@ -59,9 +59,17 @@ public class PlaybackTests
 		session.run("click Play", "frames 600");
 		Assert.Equal("1850-06-01 10:00:20.00", session.control("1850"));
 		Assert.Equal(1, session.member<int>("m_runningmode"));
-		session.run("click Stop");
+		Assert.Contains("\"Play\"", session.screen());
+		session.run("click Play", "frames 50", "click Stop");
 		Assert.Equal("1850-06-01 10:00:00.00", session.control("1850"));
 		Assert.Equal(start, session.node(1).position);
+		Assert.Contains("\"Play\"", session.screen());
+
+		// Play from stopped shows the smoke and wakes that Stop hid
+		Assert.Contains("(inactive)", session.run("nodes"));
+		session.run("click Play", "frames 50");
+		Assert.Contains("\"Pause\"", session.screen());
+		Assert.DoesNotContain("(inactive)", session.run("nodes"));
 	}
 
 	[Fact]
@@ -71,6 +79,7 @@ public class PlaybackTests
 		session.open("river");
 		session.run("click Play", "frames 50", "slider 0 1125", "frames 50");
 		Assert.Equal("1850-06-01 10:00:10.00", session.control("1850"));
+		Assert.Contains("\"Play\"", session.screen());
 		Assert.Equal(134.95, session.node(1).position.x, 2);
 		Assert.Equal(134.95, session.node(1).position.z, 2);
 	}
