@@ -105,10 +105,13 @@ public class ThingTrainViewer : Thing
 			return;
 		}
 		// Column 22 of row 0 holds the distance of the train front along the route; once it
-		// reaches the route length S, nothing more is moved.
+		// reaches the route length S, the train stands and nothing more is moved.
 		double S = m_trainstatevmanual[0,22];
 		if(S >= m_trainroute.m_S)
 		{//train has stopped
+			m_trainstatevmanual[0,9] = 0;
+			m_waterrate_lbspermin = 0;
+			m_manual_wheelslipping = false;
 			return;
 		}
 		
@@ -138,7 +141,7 @@ public class ThingTrainViewer : Thing
 			// the dry effort.
 			maxTEbeforeslipping = maxTEbeforeslipping/5.0;
 		}
-		if(TE > maxTEbeforeslipping)
+		if(Math.Abs(TE) > maxTEbeforeslipping)
 		{
 			m_manual_wheelslipping = true;
 		}
@@ -236,6 +239,12 @@ public class ThingTrainViewer : Thing
 		}
 		
 		double smanual = S + vt;
+		// Behind the start the train stops where its rear reaches the end of the train-space arcs.
+		if(smanual < m_L - m_trainroute.m_Strainspace)
+		{
+			smanual = m_L - m_trainroute.m_Strainspace;
+			m_trainstatevmanual[0,9] = 0;
+		}
 		m_trainstatevmanual[0,22] = smanual;
 		
 		// Water use grows linearly with regulator times pressure times beta; the per-minute figure

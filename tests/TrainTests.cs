@@ -74,6 +74,8 @@ public class TrainTests
 		session.run("frames 5");
 		Assert.Equal(v, state[0, 9]);
 		Assert.Equal(wheels + 600 * 0.1, session.node(8).localRotation.eulerAngles.x, 2);
+		session.run("slider 1 1", "frames 2");
+		Assert.Equal("Regulator:  wheels slipping", session.control("Regulator"));
 
 		state[0, 9] = 10;
 		state[0, 22] = session.scenario.m_manualtrain.m_trainroute.m_S - 0.5;
@@ -82,6 +84,8 @@ public class TrainTests
 		session.run("frames 10");
 		Assert.Equal(end.x, session.node(1).position.x);
 		Assert.Equal(894 + state[0, 22] - session.scenario.m_manualtrain.m_trainroute.m_S, end.x, 3);
+		Assert.Equal("Regulator:  (speed  0 mph)", session.control("Regulator"));
+		Assert.Equal("Water usage rate:  0 lbs/min", session.control("Water"));
 
 		// the tender's model stands 8 m behind the engine's centre (keyframe T -8 0 0)
 		Assert.Equal(8, dist(session.node(1), session.node(5)), 2);
@@ -89,6 +93,23 @@ public class TrainTests
 		// the panel's own ShowControls button, the second of that name in the frame
 		session.run("click ShowControls #2");
 		Assert.Equal(Screen.width - 200, GUI.controls.Find(c => c.text == "Rocket and wagon").rect.x);
+	}
+
+	[Fact]
+	public void reversingStopsTheTrainWhereItsRearReachesTheEndOfTheTrackBehindTheStart()
+	{
+		HostSession session = new HostSession();
+		session.open("railway");
+		double[,] state = session.scenario.m_manualtrain.m_trainstatevmanual;
+		session.run("click Play", "slider 2 0", "slider 1 1", "slider 0 10");
+		state[0, 22] = -199;
+		session.run("frames 100");
+		// 30 m of train on the 230 m of track behind the start
+		Assert.Equal(-200, state[0, 22], 9);
+		Assert.Equal("Regulator:  (speed  0 mph)", session.control("Regulator"));
+		Assert.Equal(16, dist(session.node(1), session.node(21)), 3);
+		session.run("slider 1 21", "frames 50");
+		Assert.True(state[0, 22] > -200);
 	}
 
 	[Theory]
