@@ -1,4 +1,5 @@
 using System.Diagnostics;
+using System.IO;
 using Xunit;
 
 public class HostStartTests
@@ -24,6 +25,24 @@ public class HostStartTests
 
 		session.run("click Quit", "screen");
 		Assert.True(session.m_ended);
+	}
+
+	[Fact]
+	public void openingAScenarioWritesTheDebugFileAndTheTraceIsDumped()
+	{
+		HostSession session = new HostSession();
+		string debugfile = Path.Combine(HostSession.repoRoot(), "debugfile.txt");
+		string tracefile = Path.Combine(HostSession.repoRoot(), "trace_u3d.txt");
+		session.open("river");
+		Assert.Contains("1. Opening river\n", File.ReadAllText(debugfile));
+		session.script.openTrace();
+		session.script.writelnTrace("line");
+		session.script.writeTrace("part ");
+		session.script.writeTrace("of a line");
+		session.script.dumpTrace();
+		Assert.Equal("Trace:\n======\nline\npart of a line", File.ReadAllText(tracefile));
+		File.Delete(debugfile);
+		File.Delete(tracefile);
 	}
 
 	[Fact]
