@@ -396,8 +396,8 @@ public class ScenarioControlScript : MonoBehaviour {
             setEnabledSmokeForThings(false);
             setEnabledWakeForThings(false);
 
-            setActiveSmokeForThings(true);
-            setActiveWakeForThings(true);
+            setActiveSmokeForThings(m_showSmoke);
+            setActiveWakeForThings(m_showWake);
         }
     }
 
@@ -672,6 +672,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 }
             }
             m_selectedviewpointlistname = m_viewpoints[0].m_listname;
+            m_camptr = 0;
             m_viewpoints[0].m_camera.enabled = true;
             m_currentcamera = m_viewpoints[0].m_camera;
             m_currentviewpoint = m_viewpoints[0];
@@ -892,14 +893,17 @@ public class ScenarioControlScript : MonoBehaviour {
             }
         }
 
-        if(m_showSmoke)
+        // Smoke and wake are attached even while hidden, so that their buttons can show them later.
+        attachSmokeToThings();
+        if(!m_showSmoke)
         {
-            attachSmokeToThings();
+            setActiveSmokeForThings(false);
         }
 
-        if(m_showWake)
+        attachWakeToThings();
+        if(!m_showWake)
         {
-            attachWakeToThings();
+            setActiveWakeForThings(false);
         }
     }
 
@@ -3950,11 +3954,19 @@ public class ScenarioControlScript : MonoBehaviour {
     private void OnRotateXCamera(float dy)
     {
         float k = -1;
+        if(m_currentviewpoint == null)
+        {
+            return;
+        }
         m_currentviewpoint.m_gameobjectvprz.transform.Rotate(k * dy, 0, 0);
     }
 
     private void OnChangeCameraRadius(float dr)
     {
+        if(m_currentviewpoint == null)
+        {
+            return;
+        }
         m_currentviewpoint.m_cameraradius += dr;
         m_currentviewpoint.m_gameobjectcam.transform.localPosition = new Vector3(0f, 0f, m_currentviewpoint.m_cameraradius); //axis is Z
     }    
@@ -3965,6 +3977,10 @@ public class ScenarioControlScript : MonoBehaviour {
     /// </summary>
     private void OnNextCamera(int inc)
     {
+        if(m_viewpoints.Count == 0)
+        {
+            return;
+        }
         m_viewpoints[m_camptr].m_camera.enabled = false;
         m_camptr = m_camptr + inc;
         if(m_camptr > m_viewpoints.Count - 1)

@@ -20,6 +20,8 @@ public class ViewpointTests
 	public void camerasCycleTurnTiltMoveAndZoom()
 	{
 		HostSession s = new HostSession();
+		// before a scenario is open the camera keys have nothing to turn, move or change
+		Assert.DoesNotContain("Exception", s.run("key UpArrow", "key D", "key N"));
 		s.open("river");
 		List<Viewpoint> vps = s.member<List<Viewpoint>>("m_viewpoints");
 		Action<int, bool> only = (i, listshown) =>
@@ -93,6 +95,11 @@ public class ViewpointTests
 		s.run("click Pause", "drag left 5 0");
 		near(world + 5, yaw(comet));
 		near(world + 5, comet.m_worldHeading);
+
+		// the next scenario starts from its first camera
+		s.run("click Comet", "click Belle", "click river", "click harbour", "frames 10");
+		Assert.DoesNotContain("Exception", s.run("key N"));
+		only(1, true);
 	}
 
 	private static void shown(HostSession s, string prefix, bool active)
@@ -134,6 +141,13 @@ public class ViewpointTests
 		Assert.Matches("fog True, .* skybox none", s.run("click Show fog OFF", "screen"));
 		Assert.Contains("TextArea [4,288 300x200] \"Version: ", s.run("click Show help OFF", "screen"));
 		Assert.DoesNotContain("TextArea", s.run("click Show help ON", "screen"));
+
+		// hidden when a scenario opens, they show when their buttons are clicked
+		s.run("click ShowSmoke", "click ShowWake", "click river", "click river #2", "frames 10");
+		shown(s, "DetailedSmoke", false);
+		s.run("click HideSmoke", "click HideWake");
+		shown(s, "DetailedSmoke", true);
+		shown(s, "WaterFountain", true);
 
 		// harbour's weather is clear: no fog to show
 		Assert.DoesNotContain("fog True", s.run("click river", "click harbour", "frames 10", "screen", "click Show fog ON", "screen"));
