@@ -219,6 +219,12 @@ public class ThingTrainViewer : Thing
 		a = Fn/mass;			
 		double aimperialunits = a*Utilities.METRES_PER_FOOT;
 		double speedmsvt = speedms + aimperialunits*dt;
+		// A step that would carry the speed through zero stops the train there; from standstill
+		// the rules above decide whether it moves off.
+		if(speedms*speedmsvt < 0)
+		{
+			speedmsvt = 0;
+		}
 
 		double speedmaxmph = 70;
 		// Above 70 mph the new speed is dropped and the old speed kept, so the train coasts at the

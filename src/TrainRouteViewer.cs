@@ -407,9 +407,16 @@ public class TrainRouteViewer
 				i = i + 1;
 			}
 
+			// If no later arc reaches db, as at the route's end, the second bogie lies db on along
+			// the first bogie's heading.
+			if(!found)
+			{
+				x1 = xbogie1 + db*Math.Sin(headingbogie1*Utilities.PIOVER180);
+				y1 = ybogie1 + db*Math.Cos(headingbogie1*Utilities.PIOVER180);
+				z1 = zbogie1;
+				hprev = headingbogie1;
+			}
 			
-			// If no arc matches, x1, y1 and z1 stay 0, and the centre and heading are then taken
-			// towards the origin.
 			x = (xbogie1 + x1)/2;
 			y = (ybogie1 + y1)/2;
 			z = (zbogie1 + z1)/2;

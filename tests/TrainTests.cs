@@ -45,6 +45,8 @@ public class TrainTests
 
 		session.run("slider 2 10", "slider 0 0", "frames 100");
 		Assert.Equal("Regulator:  (speed  0 mph)", session.control("Regulator"));
+		// the brake stops the train at 0 and does not push it back
+		Assert.Equal(0, state[0, 9]);
 		float z = session.node(1).position.z;
 		session.run("frames 10");
 		Assert.Equal(z, session.node(1).position.z, 2);
@@ -154,6 +156,13 @@ public class TrainTests
 		Assert.InRange(p[3], 0.1, h1 - 0.1);
 		Assert.True(p[4] * p[5] < 0);
 		Assert.Equal(h1, Math.Abs(p[4] - p[5]), 3);
+
+		// at the route's end the second bogie runs on past it, heading east
+		TrainRouteViewer r = route();
+		p = r.getBogiePosition(r.m_S - 1, -4, 4);
+		Assert.Equal(500899, p[0], 6);
+		Assert.Equal(4000600, p[1], 6);
+		Assert.Equal(90, p[3], 6);
 	}
 
 	// one step of 0.1 s from front distance 100 m; force in lb on 224000/32.174 slugs; 133*150 lb
