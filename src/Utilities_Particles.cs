@@ -399,10 +399,12 @@ public class UtilitiesParticles : MonoBehaviour
         pa.force = new Vector3(pcwi.force.x,pcwi.force.y,pcwi.force.z);
         pa.rndForce = new Vector3(pcwi.rndForce.x,pcwi.rndForce.y,pcwi.rndForce.z);
 
-        Color c = pa.colorAnimation[0];
+        Color[] a = pa.colorAnimation;
+        Color c = a[0];
             
         c = new Color(c.r,c.g,c.b,pcwi.colourstarttransparency);
-        pa.colorAnimation[0] = c;
+        a[0] = c;
+        pa.colorAnimation = a;
 
         ParticleRenderer pr = go.GetComponent<ParticleRenderer>();
         
@@ -560,7 +562,7 @@ public class UtilitiesParticles : MonoBehaviour
         pui.maxSize = sizec;
         
         float senergy = speed;
-        if(senergy>2)
+        if(senergy>5)
         {
             senergy = 5;
         }        
