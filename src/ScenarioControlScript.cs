@@ -3078,9 +3078,7 @@ public class ScenarioControlScript : MonoBehaviour {
         int tbwidth = m_texturePlay.width;
         int gapwidth = tbwidth / 5;
         int gap = 4;
-        // NODE_RX and NODE_SYSTEM_MODEL are used here only for their numeric values, 20 and 10, as
-        // pixel sizes.
-        int toprowheight = NODE_RX;
+        int toprowheight = 20;
         int btnsheight = toprowheight + tbheight + gapwidth;
         int btnsheighth = btnsheight + tbheight + gapwidth;
         int btnsheights = btnsheighth + 2 * tbheight / 3;
@@ -3096,7 +3094,7 @@ public class ScenarioControlScript : MonoBehaviour {
         int panelheight = Screen.height - 2 * (tbheight + gapwidth);
         int bottomrowy = Screen.height - tbheight - gapwidth;
         int toppanelheight = btnsheight;
-        int leftmargin = NODE_SYSTEM_MODEL;
+        int leftmargin = 10;
         int buttonstep = tbwidth + gapwidth;
         int debugwidth = (Screen.width / 2); //width of debug window
         int debugx = Screen.width / 4; //horiz pos of debug window
@@ -3108,7 +3106,7 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 if(m_showPlay) //the player is stopped
                 {
-                    if(GUI.Button(new Rect(NODE_SZ + gapwidth, 0f, NODE_SZ + gapwidth, (float)tbheight), m_texturePlay))
+                    if(GUI.Button(new Rect(24 + gapwidth, 0f, 24 + gapwidth, (float)tbheight), m_texturePlay))
                     {
                         m_showPlay = false;
                         this.OnPlay();
@@ -3116,21 +3114,21 @@ public class ScenarioControlScript : MonoBehaviour {
                 }
                 else
                 {
-                    if(GUI.Button(new Rect(NODE_SZ + gapwidth, 0f, tbwidth, (float)tbheight), m_texturePause))
+                    if(GUI.Button(new Rect(24 + gapwidth, 0f, tbwidth, (float)tbheight), m_texturePause))
                     {
                         m_showPlay = true;
                         this.OnPlay();
                     }
                 }
-                if(GUI.Button(new Rect(NODE_SZ + gapwidth + tbwidth + gapwidth, 0f, tbwidth, (float)tbheight), m_texturePrevious))
+                if(GUI.Button(new Rect(24 + gapwidth + tbwidth + gapwidth, 0f, tbwidth, (float)tbheight), m_texturePrevious))
                 {
                     this.OnNextCamera(-1);
                 }
-                if(GUI.Button(new Rect(NODE_SZ + gapwidth + 2 * (tbwidth + gapwidth), 0f, tbwidth, (float)tbheight), m_textureNext))
+                if(GUI.Button(new Rect(24 + gapwidth + 2 * (tbwidth + gapwidth), 0f, tbwidth, (float)tbheight), m_textureNext))
                 {
                     this.OnNextCamera(1);
                 }
-                GUI.Label(new Rect(NODE_SZ + gapwidth + 3 * (tbwidth + gapwidth), 0f, 180, 20), m_strcurrenttime);
+                GUI.Label(new Rect(24 + gapwidth + 3 * (tbwidth + gapwidth), 0f, 180, 20), m_strcurrenttime);
             }
         }
         if(m_gui_show_side)
@@ -3206,7 +3204,7 @@ public class ScenarioControlScript : MonoBehaviour {
                     // rounded to whole knots.
                     int ispeed = (int)(0.5 + m_manuallycontrolledthing.m_statevmanual[9] / Utilities.METRES_PER_SECOND_PER_KNOT);
                     // Single-digit values get a leading space so the label width stays steady.
-                    if(ispeed < NODE_SYSTEM_MODEL && ispeed >= 0)
+                    if(ispeed < 10 && ispeed >= 0)
                     {
                         strspeed = " " + ispeed;
                     }
@@ -3230,7 +3228,7 @@ public class ScenarioControlScript : MonoBehaviour {
                     {
                         iheading = iheading - 360;
                     }
-                    if(iheading < NODE_SYSTEM_MODEL && iheading >= 0)
+                    if(iheading < 10 && iheading >= 0)
                     {
                         strr = "00" + iheading;
                     }
@@ -3321,7 +3319,7 @@ public class ScenarioControlScript : MonoBehaviour {
                     // Train speed is row 0, element 9 of the train state, in metres per second,
                     // shown rounded to whole mph.
                     int ispeedmph = (int)(0.5 + m_manuallycontrolledthing.m_trainstatevmanual[0, 9] / Utilities.METRES_PER_SECOND_PER_MPH);
-                    if(ispeedmph < NODE_SYSTEM_MODEL && ispeedmph >= 0)
+                    if(ispeedmph < 10 && ispeedmph >= 0)
                     {
                         strspeedmph = " " + ispeedmph;
                     }
@@ -3354,7 +3352,7 @@ public class ScenarioControlScript : MonoBehaviour {
                     double dreversermax = m_manuallycontrolledthing.m_reversermax;
                     // Percentages are truncated; a reverser max of 0 would divide by zero.
                     int ireverser = (int)((dreverser / dreversermax) * 100);
-                    if(ireverser < NODE_SYSTEM_MODEL && ireverser >= 0)
+                    if(ireverser < 10 && ireverser >= 0)
                     {
                         stragf = " " + (ireverser) + "%";
                     }
@@ -3381,7 +3379,7 @@ public class ScenarioControlScript : MonoBehaviour {
                     double dbrake = m_manuallycontrolledthing.m_brake;
                     double dbrakemax = m_manuallycontrolledthing.m_brakemax;
                     int ibrake = (int)(dbrake / dbrakemax * 100.0);
-                    if(ibrake < NODE_SYSTEM_MODEL && ibrake >= 0)
+                    if(ibrake < 10 && ibrake >= 0)
                     {
                         strf = " " + ibrake + "%";
                     }
@@ -3405,7 +3403,7 @@ public class ScenarioControlScript : MonoBehaviour {
                     double waterrate = m_manuallycontrolledthing.m_waterrate_lbspermin;
                     int iwater = (int)waterrate;
                     string strw = string.Empty;
-                    if(iwater < NODE_SYSTEM_MODEL && iwater >= 0)
+                    if(iwater < 10 && iwater >= 0)
                     {
                         strw = " " + iwater;
                     }

@@ -437,17 +437,17 @@ public class ThingTrainViewer : Thing
 					// function type and parameters taken from the node table.
 					switch(typeint)
 					{
-					case (int)Nodetype.RY:
-					case (int)Nodetype.SZ:
+					case ScenarioControlScript.NODE_RX:
+					case ScenarioControlScript.NODE_RX_U3D_REVERSE:
 						m_scenarioviewer.driven_node_rx(drivennode, leadingwheelsrotationmanual, functiontype, pars);
 						break;	
-					case (int)Nodetype.RZ:
+					case ScenarioControlScript.NODE_RZ:
 						m_scenarioviewer.driven_node_rz(drivennode, leadingwheelsrotationmanual, functiontype, pars);
 						break;
-					case (int)Nodetype.S:
+					case ScenarioControlScript.NODE_SX:
 						m_scenarioviewer.driven_node_sx(drivennode, leadingwheelsrotationmanual, functiontype, pars);
 						break;	
-					case (int)Nodetype.RX:
+					case ScenarioControlScript.NODE_S:
 						m_scenarioviewer.driven_node_s(drivennode, leadingwheelsrotationmanual, functiontype, pars);
 						break;	
 					}
@@ -524,17 +524,17 @@ public class ThingTrainViewer : Thing
 					int typeint = m_scenarioviewer.m_intnodetypes[drivennode];
 					switch(typeint)
 					{
-					case (int)Nodetype.RY:
-					case (int)Nodetype.SZ:
+					case ScenarioControlScript.NODE_RX:
+					case ScenarioControlScript.NODE_RX_U3D_REVERSE:
 						m_scenarioviewer.driven_node_rx(drivennode, drivingwheelsrotation, functiontype, pars);
 						break;	
-					case (int)Nodetype.RZ:
+					case ScenarioControlScript.NODE_RZ:
 						m_scenarioviewer.driven_node_rz(drivennode, drivingwheelsrotation, functiontype, pars);
 						break;
-					case (int)Nodetype.S:
+					case ScenarioControlScript.NODE_SX:
 						m_scenarioviewer.driven_node_sx(drivennode, drivingwheelsrotation, functiontype, pars);
 						break;	
-					case (int)Nodetype.RX:
+					case ScenarioControlScript.NODE_S:
 						m_scenarioviewer.driven_node_s(drivennode, drivingwheelsrotation, functiontype, pars);
 						break;	
 					}
