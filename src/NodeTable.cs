@@ -42,17 +42,12 @@ public class NodeTable
 	/// </summary>
 	public void updateAsManualForThing(Thing manualthing)
 	{
-		bool ok = false;
 		for(int i=0; i<m_noderecords.Count; i++)
 		{
 			NodeRecordNew noderec = m_noderecords[i];
 			if(noderec.m_ismanualnode)
 			{
 				noderec.m_thing = manualthing;
-                if(!ok)
-                {
-                    ok = true;
-                }
 			}
 		}
 	}

@@ -431,8 +431,6 @@ public class ScenarioControlScript : MonoBehaviour {
 
     private Scenario OpenScenarioFile(String scenarioname, String scenariodirectory)
     {
-        float time1 = Time.time;
-
         ScenarioLoader loader = new ScenarioLoader();
 
         DebugPrintLn("Start loading XML scenario file: " + scenarioname + " at " + scenariodirectory);
@@ -537,7 +535,6 @@ public class ScenarioControlScript : MonoBehaviour {
         DebugPrintLn("Inside ScenarioControlScript::InitialiseScenario(,,)");
 
         float time1 = Time.time;
-        float time2 = time1;
 
         m_debugtimeStepUnit = TimeServer.GetTIUCode(scenario.m_stimestepunitclick);
 
@@ -617,10 +614,6 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 m_scenario.m_nodetable.updateAsManualForThing(m_manuallycontrolledthing);
                 m_manuallycontrolledthing.initialiseStateManual(m_scenario.m_keyframes, m_scenario.m_nodetable);
-
-                double state0 = m_manuallycontrolledthing.m_statevmanual[0];
-                double state1 = m_manuallycontrolledthing.m_statevmanual[1];
-                double state2 = m_manuallycontrolledthing.m_statevmanual[2];
             }
 
             DebugPrintLn("Initialising scene graph");
@@ -1036,7 +1029,7 @@ public class ScenarioControlScript : MonoBehaviour {
 
             if(thing.m_itype == Thing.ORIGINAL_ITYPE_SIDEWHEELER || thing.m_itype == Thing.ORIGINAL_ITYPE_STERNWHEELER || thing.m_itype == Thing.ORIGINAL_ITYPE_SAILSHIP)
             {
-                Thing thingsail = (Thing)thing;
+                Thing thingsail = thing;
                 int nnode_bowwavefrontnode_T = thingsail.m_nnode_bowwavefrontnode_T;
                 if(nnode_bowwavefrontnode_T < 0)
                 {
@@ -1045,7 +1038,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 float speed = 0f;
                 double resbase = 0.0;
 
-                GameObject go1 = (GameObject) UtilitiesParticles.getBowFrontParticles(speed, resbase);
+                GameObject go1 = UtilitiesParticles.getBowFrontParticles(speed, resbase);
 
                 go1.transform.parent = m_p3Dnodes[nnode_bowwavefrontnode_T].transform;
                 thingsail.m_gameobjectwake[thingsail.WAKE_BOWWAVEFRONT1] = go1;
@@ -1411,7 +1404,6 @@ public class ScenarioControlScript : MonoBehaviour {
         DTime dtime1 = TimeServer.AdjustedTimeC(m_currentTime, 1, m_debugtimeStepUnit);
         int[] diffdtime = TimeServer.DiffTimeC(dtime1, m_stopTime);
         int diffdtimedays = diffdtime[0];
-        int diffdtimecs = diffdtime[1];
         if (diffdtimedays >= 0)
         {
             this.setCurrentTime(m_stopTime);
@@ -1435,7 +1427,6 @@ public class ScenarioControlScript : MonoBehaviour {
         DTime dtime1 = TimeServer.AdjustedTimeC(m_currentTime, -1, m_debugtimeStepUnit);
         int[] diffdtime = TimeServer.DiffTimeC(dtime1, m_startTime);
         int diffdtimedays = diffdtime[0];
-        int diffdtimecs = diffdtime[1];
         if (diffdtimedays > 0)
         {
             this.setCurrentTime(dtime1);
@@ -1726,7 +1717,6 @@ public class ScenarioControlScript : MonoBehaviour {
 
             Thing thing = m_manuallycontrolledthing;
             double tcs = m_currentCentisecondsIntoKeyframe / 100.0;
-            double tt = m_currentkeyframe + m_currentCentisecondsIntoKeyframe / 100.0;
 
             thing.updateManualNodes(m_nodetable, m_p3Dnodes, m_v3dnode_T, m_v3dnode_S, dt, m_currentkeyframe, tcs);
         }
@@ -1739,7 +1729,6 @@ public class ScenarioControlScript : MonoBehaviour {
         int nkf = (int)m_currentkeyframe;
         int cs = m_currentCentisecondsIntoKeyframe;
         double tcs = cs / 100.0;
-        double tt = nkf + cs / 100.0;
 
         // With follow heading on, viewpoints keep their local heading and turn with the thing, so
         // no world-heading correction is needed.
@@ -1807,8 +1796,6 @@ public class ScenarioControlScript : MonoBehaviour {
         //for each moving thing in scenario using lists to access each one
 
         int ikeyframe = (int)m_currentkeyframe;
-        int cs = m_currentCentisecondsIntoKeyframe;
-        double tt = ikeyframe + cs / 100.0;
         // Column 0 is wind speed in knots and column 1 wind heading; speed is turned into metres
         // per second below.
         double windspeed = m_scenario.m_stateweather[ikeyframe, 0];//in kts from simulation
@@ -1823,7 +1810,7 @@ public class ScenarioControlScript : MonoBehaviour {
 
                 // Loops over the funnel coordinate array, so m_gameobjectfunnelsmoke must have
                 // been filled by attachSmokeToThings with the same length.
-                for(int i = thingnaval.m_funnelsmokeposcoords.Length, j = 0; j < i; j++)
+                for(int j = 0; j < thingnaval.m_funnelsmokeposcoords.Length; j++)
                 {
                     GameObject go = thingnaval.m_gameobjectfunnelsmoke[j];
                     double vwind = windspeed * Utilities.METRES_PER_SECOND_PER_KNOT;
@@ -1835,7 +1822,7 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 ThingLocomotiveViewer thingloco = (ThingLocomotiveViewer)thing;
 
-                for(int i = thingloco.m_chimneysmokeposcoords.Length, j = 0; j < i; j++)
+                for(int j = 0; j < thingloco.m_chimneysmokeposcoords.Length; j++)
                 {
                     GameObject go = thingloco.m_gameobjectchimneysmoke[j];
                     double vwind = windspeed * Utilities.METRES_PER_SECOND_PER_KNOT;
@@ -2569,7 +2556,6 @@ public class ScenarioControlScript : MonoBehaviour {
         {
             rot = rot - 360;
         }
-        double rot3 = rot;
 
         GameObject go = this.m_p3Dnodes[nnode];
         Vector3 vector = m_v3dnode_T[nnode];
@@ -2613,7 +2599,6 @@ public class ScenarioControlScript : MonoBehaviour {
         {
             rot = rot - 360;
         }
-        double rot3 = rot;
 
         GameObject go = this.m_p3Dnodes[nnode];
         Vector3 vector = m_v3dnode_T[nnode];
@@ -2716,10 +2701,6 @@ public class ScenarioControlScript : MonoBehaviour {
         // 500000 gives x = 200.
         double xutm = tx - m_minUTM_x; //place in terrain coordinates - terrain pieces have their own coordinates too
         double yutm = ty - m_minUTM_y;
-        double zold = tz;
-        double sumu = xutm;
-        double zold1 = zold;
-        double vnsumu = yutm;
         double rot1 = m_nr1[ROT];
         double rot2 = m_nr2[ROT];
 
@@ -2749,14 +2730,14 @@ public class ScenarioControlScript : MonoBehaviour {
 
         GameObject go = this.m_p3Dnodes[nnode];
         Vector3 vector = m_v3dnode_T[nnode];
-        vector.x = (float)sumu;
-        vector.y = (float)zold1;
-        vector.z = (float)vnsumu;
+        vector.x = (float)xutm;
+        vector.y = (float)tz;
+        vector.z = (float)yutm;
         // World position is set, so the node is placed in absolute terrain coordinates whatever
         // its parents are.
         go.transform.position = vector; //relative to the terrain, which is made by loading of unity scene
         go.transform.localRotation = Quaternion.Euler(0f, (float)rot3, 0f);  //axis is Y
-        DebugNodePrintLn("Applying node " + nnode + " T_UTM_RY_HEADING: " + sumu + ", " + zold1 + ", " + vnsumu
+        DebugNodePrintLn("Applying node " + nnode + " T_UTM_RY_HEADING: " + xutm + ", " + tz + ", " + yutm
             + " heading = " + rot + " roty = " + rot3);
     }
 
@@ -2976,7 +2957,6 @@ public class ScenarioControlScript : MonoBehaviour {
             DTime dtime1 = TimeServer.AdjustedTimeC(m_runbaseTime, numcsteps, m_timeStepUnit);
             int[] diffdtime = TimeServer.DiffTimeC(dtime1, m_stopTime);
             int diffdtimedays = diffdtime[0];
-            int diffdtimecs = diffdtime[1];
             // Running past the stop time clamps the time to stop and pauses. The check is days >
             // 0, while doStep uses >= 0.
             if(diffdtimedays > 0)
@@ -3106,7 +3086,7 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 if(m_showPlay) //the player is stopped
                 {
-                    if(GUI.Button(new Rect(24 + gapwidth, 0f, 24 + gapwidth, (float)tbheight), m_texturePlay))
+                    if(GUI.Button(new Rect(24 + gapwidth, 0f, 24 + gapwidth, tbheight), m_texturePlay))
                     {
                         m_showPlay = false;
                         this.OnPlay();
@@ -3114,17 +3094,17 @@ public class ScenarioControlScript : MonoBehaviour {
                 }
                 else
                 {
-                    if(GUI.Button(new Rect(24 + gapwidth, 0f, tbwidth, (float)tbheight), m_texturePause))
+                    if(GUI.Button(new Rect(24 + gapwidth, 0f, tbwidth, tbheight), m_texturePause))
                     {
                         m_showPlay = true;
                         this.OnPlay();
                     }
                 }
-                if(GUI.Button(new Rect(24 + gapwidth + tbwidth + gapwidth, 0f, tbwidth, (float)tbheight), m_texturePrevious))
+                if(GUI.Button(new Rect(24 + gapwidth + tbwidth + gapwidth, 0f, tbwidth, tbheight), m_texturePrevious))
                 {
                     this.OnNextCamera(-1);
                 }
-                if(GUI.Button(new Rect(24 + gapwidth + 2 * (tbwidth + gapwidth), 0f, tbwidth, (float)tbheight), m_textureNext))
+                if(GUI.Button(new Rect(24 + gapwidth + 2 * (tbwidth + gapwidth), 0f, tbwidth, tbheight), m_textureNext))
                 {
                     this.OnNextCamera(1);
                 }
@@ -3145,7 +3125,7 @@ public class ScenarioControlScript : MonoBehaviour {
             }
             if(!Application.isWebPlayer)
             {
-                if(GUI.Button(new Rect(leftmargin + buttonstep, bottomrowy, 50f, (float)tbheight), "Quit"))
+                if(GUI.Button(new Rect(leftmargin + buttonstep, bottomrowy, 50f, tbheight), "Quit"))
                 {
                     if(Application.isEditor)
                     {
@@ -3162,7 +3142,7 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 strbtnlabel = "Show debug OFF";
             }
-            if(GUI.Button(new Rect(leftmargin + buttonstep, bottomrowy - (tbheight + gapwidth), 160f, (float)tbheight), strbtnlabel))
+            if(GUI.Button(new Rect(leftmargin + buttonstep, bottomrowy - (tbheight + gapwidth), 160f, tbheight), strbtnlabel))
             {
                 m_showdebugwindow = !m_showdebugwindow;
             }
@@ -3423,7 +3403,7 @@ public class ScenarioControlScript : MonoBehaviour {
         {
             if(m_scenario != null)
             {
-                if(GUI.Button(new Rect(leftmargin, toprowheight, tbwidth, (float)tbheight), m_texturePrevious))
+                if(GUI.Button(new Rect(leftmargin, toprowheight, tbwidth, tbheight), m_texturePrevious))
                 {
                     this.doStepBack();
                 }
@@ -3432,7 +3412,7 @@ public class ScenarioControlScript : MonoBehaviour {
             {
                 if(m_showPlay)
                 {
-                    if(GUI.Button(new Rect(leftmargin + buttonstep, toprowheight, tbwidth, (float)tbheight), m_texturePlay))
+                    if(GUI.Button(new Rect(leftmargin + buttonstep, toprowheight, tbwidth, tbheight), m_texturePlay))
                     {
                         m_showPlay = false;
                         this.OnPlay();
@@ -3440,7 +3420,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 }
                 else
                 {
-                    if(GUI.Button(new Rect(leftmargin + buttonstep, toprowheight, tbwidth, (float)tbheight), m_texturePause))
+                    if(GUI.Button(new Rect(leftmargin + buttonstep, toprowheight, tbwidth, tbheight), m_texturePause))
                     {
                         m_showPlay = true;
                         this.OnPlay();
@@ -3449,14 +3429,14 @@ public class ScenarioControlScript : MonoBehaviour {
             }
             if(m_scenario != null)
             {
-                if(GUI.Button(new Rect(leftmargin + 2 * buttonstep, toprowheight, tbwidth, (float)tbheight), m_textureStop))
+                if(GUI.Button(new Rect(leftmargin + 2 * buttonstep, toprowheight, tbwidth, tbheight), m_textureStop))
                 {
                     this.OnStop();
                 }
             }
             if(m_scenario != null)
             {
-                if(GUI.Button(new Rect(leftmargin + 3 * buttonstep, toprowheight, tbwidth, (float)tbheight), m_textureNext))
+                if(GUI.Button(new Rect(leftmargin + 3 * buttonstep, toprowheight, tbwidth, tbheight), m_textureNext))
                 {
                     this.doStep();
                 }
@@ -3484,7 +3464,7 @@ public class ScenarioControlScript : MonoBehaviour {
             { //switch smoke and wake on and off
                 if(this.m_showSmoke)
                 {
-                    if(GUI.Button(new Rect(leftmargin, btnsheight, tbwidth, (float)tbheight), m_textureShowSmoke))
+                    if(GUI.Button(new Rect(leftmargin, btnsheight, tbwidth, tbheight), m_textureShowSmoke))
                     {
                         this.m_showSmoke = false;
                         this.setActiveSmokeForThings(false);
@@ -3492,7 +3472,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 }
                 else
                 {
-                    if(GUI.Button(new Rect(leftmargin, btnsheight, tbwidth, (float)tbheight), m_textureHideSmoke))
+                    if(GUI.Button(new Rect(leftmargin, btnsheight, tbwidth, tbheight), m_textureHideSmoke))
                     {
                         this.m_showSmoke = true;
                         this.setActiveSmokeForThings(true);
@@ -3501,7 +3481,7 @@ public class ScenarioControlScript : MonoBehaviour {
 
                 if(this.m_showWake)
                 {
-                    if(GUI.Button(new Rect(leftmargin + buttonstep, btnsheight, tbwidth, (float)tbheight), m_textureShowWake))
+                    if(GUI.Button(new Rect(leftmargin + buttonstep, btnsheight, tbwidth, tbheight), m_textureShowWake))
                     {
                         this.m_showWake = false;
                         this.setActiveWakeForThings(false);
@@ -3509,7 +3489,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 }
                 else
                 {
-                    if(GUI.Button(new Rect(leftmargin + buttonstep, btnsheight, tbwidth, (float)tbheight), m_textureHideWake))
+                    if(GUI.Button(new Rect(leftmargin + buttonstep, btnsheight, tbwidth, tbheight), m_textureHideWake))
                     {
                         this.m_showWake = true;
                         this.setActiveWakeForThings(true);
@@ -3518,7 +3498,7 @@ public class ScenarioControlScript : MonoBehaviour {
 
                 if(this.m_showShadow)
                 {
-                    if(GUI.Button(new Rect(leftmargin + 2 * buttonstep, btnsheight, tbwidth, (float)tbheight), m_textureShowShadow))
+                    if(GUI.Button(new Rect(leftmargin + 2 * buttonstep, btnsheight, tbwidth, tbheight), m_textureShowShadow))
                     {
                         this.m_showShadow = false;
                         this.setActiveShadow(false);
@@ -3526,7 +3506,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 }
                 else
                 {
-                    if(GUI.Button(new Rect(leftmargin + 2 * buttonstep, btnsheight, tbwidth, (float)tbheight), m_textureHideShadow))
+                    if(GUI.Button(new Rect(leftmargin + 2 * buttonstep, btnsheight, tbwidth, tbheight), m_textureHideShadow))
                     {
                         this.m_showShadow = true;
                         this.setActiveShadow(true);
@@ -3570,11 +3550,11 @@ public class ScenarioControlScript : MonoBehaviour {
                 if(m_scenario != null)
                 {
                     GUI.Label(new Rect(leftmargin, btmpanelheight, 80f, 20), "Viewpoints:");
-                    if(GUI.Button(new Rect(leftmargin + 60 + gapwidth, btmpanelheight, tbwidth, (float)tbheight), m_texturePrevious))
+                    if(GUI.Button(new Rect(leftmargin + 60 + gapwidth, btmpanelheight, tbwidth, tbheight), m_texturePrevious))
                     {
                         this.OnNextCamera(-1);
                     }
-                    if(GUI.Button(new Rect(leftmargin + 60 + gapwidth + buttonstep, btmpanelheight, tbwidth, (float)tbheight), m_textureNext))
+                    if(GUI.Button(new Rect(leftmargin + 60 + gapwidth + buttonstep, btmpanelheight, tbwidth, tbheight), m_textureNext))
                     {
                         this.OnNextCamera(1);
                     }
@@ -4082,7 +4062,7 @@ public class ScenarioControlScript : MonoBehaviour {
             // The slider position is rounded to a whole number of step units from the start; for
             // example 0.5 of 3600 one-second intervals gives 1800 seconds in.
             long intervalposn = (long)(xposition * numintervals + 0.5);
-            double timepassed = (double)intervalposn;
+            double timepassed = intervalposn;
 
             wstime = TimeServer.AdjustedTimeC(m_startTime, timepassed, m_timeStepUnit);
         }

@@ -352,8 +352,6 @@ public class ThingTrainViewer : Thing
 				// components after this one are not moved this step.
 				if(tenderdistancefromfront > m_trainroute.m_Strainspace)
 				{
-					double Length=m_L;
-					int lenint=(int)Math.Round(Length);
 					return;
 				}
 				double heightoftenderbogie = 4;
@@ -395,7 +393,7 @@ public class ThingTrainViewer : Thing
 			
 			if(tmnrc.m_nnode_leadingbogie > -1) //leading bogie always rotated manually and just yaw at the moment
 			{
-				ThingLocomotiveViewer tlv = (ThingLocomotiveViewer)(object)tmnrc.m_thing;
+				ThingLocomotiveViewer tlv = (ThingLocomotiveViewer)tmnrc.m_thing;
 				double x0 = tmnrc.m_leadingbogieX;
 				double y0 = tmnrc.m_leadingbogieY;
 				double ry = 0;

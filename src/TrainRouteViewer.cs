@@ -274,9 +274,6 @@ public class TrainRouteViewer
 			y = ybogie1 + finter0*(ytend - ybogie1);
 			z = zbogie1 + finter0*(ztend - zbogie1);
 				
-			double xxx = x - xbogie1;
-			double yyy = y - ybogie1;
-				
 			hprev = headingbogie1;
 			h = headingbogie1;
 				
@@ -321,17 +318,14 @@ public class TrainRouteViewer
 					double ydiff = y - u;
 					double zdiff = z - v;
 						
-					double xwxx = xbogie1;
-					double ywyy = ybogie1;
-						
 					//straight line
 					if(s == x)
 					{
 						// A vertical segment has no slope, so the meeting point is solved from x
 						// alone; of the two roots, the one lying on the segment is taken.
-						double normaltocircle = Math.Sqrt(db*db - (s-xwxx)*(s-xwxx));
-						double newyw1 = ywyy + normaltocircle;
-						double newyw2 = ywyy - normaltocircle;
+						double normaltocircle = Math.Sqrt(db*db - (s-xbogie1)*(s-xbogie1));
+						double newyw1 = ybogie1 + normaltocircle;
+						double newyw2 = ybogie1 - normaltocircle;
 						if(Utilities.isbetween(newyw1, u, y))
 						{
 							y1 = newyw1;
@@ -347,9 +341,9 @@ public class TrainRouteViewer
 					}		
 					else if(u == y)
 					{											
-						double normaltocircle = Math.Sqrt(db*db - (u-ywyy)*(u-ywyy));
-						double newxw1 = xwxx + normaltocircle;
-						double newxw2 = xwxx - normaltocircle;
+						double normaltocircle = Math.Sqrt(db*db - (u-ybogie1)*(u-ybogie1));
+						double newxw1 = xbogie1 + normaltocircle;
+						double newxw2 = xbogie1 - normaltocircle;
 						if(Utilities.isbetween(newxw1, s, x))
 						{
 							x1 = newxw1;
@@ -370,8 +364,8 @@ public class TrainRouteViewer
 						double aacons = u - aa*s;
 						
 						double a1 = (1.0 + (aa*aa));
-						double a2 = (2 * aa * (aacons - ywyy)) - (2 * xwxx);
-						double a3 = (xwxx*xwxx) + ((aacons - ywyy)*(aacons - ywyy)) - (db*db);
+						double a2 = (2 * aa * (aacons - ybogie1)) - (2 * xbogie1);
+						double a3 = (xbogie1*xbogie1) + ((aacons - ybogie1)*(aacons - ybogie1)) - (db*db);
 						
 						double r1 = Math.Sqrt((a2*a2) - (4.0*a1*a3));
 						double newx1 = (-a2+r1)/(2.0 * a1);

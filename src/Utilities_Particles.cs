@@ -142,8 +142,8 @@ public class UtilitiesParticles : MonoBehaviour
         go.transform.localPosition = pci.localPosition;
         
         ParticleEmitter pe = go.GetComponent<ParticleEmitter>();
-        pe.minEmission = (float) pci.minEmission;
-        pe.maxEmission = (float) pci.maxEmission;
+        pe.minEmission = pci.minEmission;
+        pe.maxEmission = pci.maxEmission;
         pe.rndVelocity = new Vector3(pci.rndVelocity.x,pci.rndVelocity.y ,pci.rndVelocity.z);
      
         ParticleAnimator pa = go.GetComponent<ParticleAnimator>();
@@ -216,8 +216,8 @@ public class UtilitiesParticles : MonoBehaviour
         // Degrees to radians, π/180.
         float winddirectionrads = (0.017453292f*smokedirection);
         
-        float cz = (float) (u*Mathf.Cos(winddirectionrads) );
-        float cx = (float) (u*Mathf.Sin(winddirectionrads) );
+        float cz = u*Mathf.Cos(winddirectionrads);
+        float cx = u*Mathf.Sin(winddirectionrads);
         
         // The shared info object is overwritten on every call before use, so no value carries over
         // between funnels. Vector3 is a struct, so the emitter receives a copy.
@@ -265,8 +265,8 @@ public class UtilitiesParticles : MonoBehaviour
         pe.maxSize = pcwi.maxSize;
         pe.minEnergy = pcwi.minEnergy;
         pe.maxEnergy = pcwi.maxEnergy;
-        pe.minEmission = (float) pcwi.minEmission;
-        pe.maxEmission = (float) pcwi.maxEmission;
+        pe.minEmission = pcwi.minEmission;
+        pe.maxEmission = pcwi.maxEmission;
         pe.localVelocity = new Vector3(pcwi.localVelocity.x,pcwi.localVelocity.y,pcwi.localVelocity.z);        
         pe.rndVelocity = new Vector3(pcwi.rndVelocity.x,pcwi.rndVelocity.y,pcwi.rndVelocity.z);    
         
@@ -384,8 +384,8 @@ public class UtilitiesParticles : MonoBehaviour
         
         ParticleEmitter pe = go.GetComponent<ParticleEmitter>();
         
-        pe.minEmission = (float) pcwi.minEmission;
-        pe.maxEmission = (float) pcwi.maxEmission;
+        pe.minEmission = pcwi.minEmission;
+        pe.maxEmission = pcwi.maxEmission;
 
         pe.localVelocity = new Vector3(pcwi.localVelocity.x, pcwi.localVelocity.y,pcwi.localVelocity.z);        
         pe.rndVelocity = new Vector3(pcwi.rndVelocity.x,pcwi.rndVelocity.y,pcwi.rndVelocity.z);
@@ -666,7 +666,7 @@ public class UtilitiesParticles : MonoBehaviour
         pcwi.maxEnergy = 1.2f;
 
         // positionx is negated because it is measured aft of the origin, while +x points forward.
-        pcwi.localPosition = new Vector3((float)-positionx,(float)positiony,0f);
+        pcwi.localPosition = new Vector3(-positionx,positiony,0f);
         // Standard gravity pulls the splash back down.
         pcwi.force = new Vector3(0f,-9.8f,0f);
         
