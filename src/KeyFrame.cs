@@ -43,13 +43,13 @@ public class KeyFrame
 	/// </summary>
 	public void generateArrays()
 	{
-		int b = m_keyframenodes.Count;
+		int nodecount = m_keyframenodes.Count;
 		// Rows follow the order nodes were added; each row copies the first NUMDOUBLES values of a
 		// node's m_doubles, so a node with fewer than five throws.
-		m_nodes = new double[b,KeyFrame.NUMDOUBLES];
-		m_pactions = new int[b];
+		m_nodes = new double[nodecount,KeyFrame.NUMDOUBLES];
+		m_pactions = new int[nodecount];
 		
-		for (int k=0;k<b;k++)
+		for (int k=0;k<nodecount;k++)
 		{
 			KeyFrameNode nd = m_keyframenodes[k];
 			for (int i=0;i<KeyFrame.NUMDOUBLES;i++)

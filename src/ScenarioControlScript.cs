@@ -1029,8 +1029,7 @@ public class ScenarioControlScript : MonoBehaviour {
 
             if(thing.m_itype == Thing.ORIGINAL_ITYPE_SIDEWHEELER || thing.m_itype == Thing.ORIGINAL_ITYPE_STERNWHEELER || thing.m_itype == Thing.ORIGINAL_ITYPE_SAILSHIP)
             {
-                Thing thingsail = thing;
-                int nnode_bowwavefrontnode_T = thingsail.m_nnode_bowwavefrontnode_T;
+                int nnode_bowwavefrontnode_T = thing.m_nnode_bowwavefrontnode_T;
                 if(nnode_bowwavefrontnode_T < 0)
                 {
                     continue;
@@ -1041,7 +1040,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 GameObject go1 = UtilitiesParticles.getBowFrontParticles(speed, resbase);
 
                 go1.transform.parent = m_p3Dnodes[nnode_bowwavefrontnode_T].transform;
-                thingsail.m_gameobjectwake[thingsail.WAKE_BOWWAVEFRONT1] = go1;
+                thing.m_gameobjectwake[thing.WAKE_BOWWAVEFRONT1] = go1;
                 float speedscale = 1f;
                 int layers = 1;
                 float baseamount = 1f;  //per layer
@@ -1075,9 +1074,9 @@ public class ScenarioControlScript : MonoBehaviour {
                 float width = beammult * (float)(thingnaval.m_beam * thingnaval.m_f);
 
                 GameObject go2 = UtilitiesParticles.getBoundaryLayerParticles(width, speedscale, layers, baseamount);
-                int nodeindex = thingsail.m_nnode_boundarylayernode_T;
+                int nodeindex = thing.m_nnode_boundarylayernode_T;
                 go2.transform.parent = m_p3Dnodes[nodeindex].transform;
-                thingsail.m_gameobjectwake[thingsail.WAKE_BOUNDARYLAYER] = go2;
+                thing.m_gameobjectwake[thing.WAKE_BOUNDARYLAYER] = go2;
 
                 if(thing.m_itype == Thing.ORIGINAL_ITYPE_SIDEWHEELER)
                 {
@@ -3235,8 +3234,8 @@ public class ScenarioControlScript : MonoBehaviour {
                         m_manuallycontrolledthing.m_throttle = nt;
                     }
 
-                    int wfg = gpswidth - gapwidth;
-                    m_rudderslidervalue = GUI.HorizontalSlider(new Rect(uiposx + throttlewidth + rudderwidth, uiposy + gapwidth + tbheight, wfg, 20), m_rudderslidervalue, 1f, 2 * m_ruddermax + 1);
+                    int wrudder = gpswidth - gapwidth;
+                    m_rudderslidervalue = GUI.HorizontalSlider(new Rect(uiposx + throttlewidth + rudderwidth, uiposy + gapwidth + tbheight, wrudder, 20), m_rudderslidervalue, 1f, 2 * m_ruddermax + 1);
                     nt = m_rudderslidervalue - m_ruddermax - 1;
                     if(m_manuallycontrolledthing != null)
                     {
@@ -3308,16 +3307,16 @@ public class ScenarioControlScript : MonoBehaviour {
                         strspeedmph = string.Empty + ispeedmph;
                     }
                     m_currentmanualspeed = ispeedmph;
-                    string strtg;
+                    string strregulator;
                     if(m_manuallycontrolledthing.m_manual_wheelslipping)
                     {
-                        strtg = "Regulator:  wheels slipping";
+                        strregulator = "Regulator:  wheels slipping";
                     }
                     else
                     {
-                        strtg = "Regulator:  (speed " + strspeedmph + " mph)";
+                        strregulator = "Regulator:  (speed " + strspeedmph + " mph)";
                     }
-                    GUI.Label(new Rect(m_cposx[0], m_cposy[0], regulatorwidth, 20), strtg);
+                    GUI.Label(new Rect(m_cposx[0], m_cposy[0], regulatorwidth, 20), strregulator);
 
                     w = regulatorwidth - gapwidth;
                     m_regulatorslidervalue = GUI.HorizontalSlider(new Rect(m_cposx[0], m_cposy[0] + tbheight, w, 20), m_regulatorslidervalue, m_regulatormin, m_regulatormax);
@@ -3327,21 +3326,21 @@ public class ScenarioControlScript : MonoBehaviour {
                         m_manuallycontrolledthing.m_regulator = nt;
                     }
 
-                    string stragf = string.Empty;
+                    string strreverserpercent = string.Empty;
                     double dreverser = m_manuallycontrolledthing.m_reverser;
                     double dreversermax = m_manuallycontrolledthing.m_reversermax;
                     // Percentages are truncated; a reverser max of 0 would divide by zero.
                     int ireverser = (int)((dreverser / dreversermax) * 100);
                     if(ireverser < 10 && ireverser >= 0)
                     {
-                        stragf = " " + (ireverser) + "%";
+                        strreverserpercent = " " + (ireverser) + "%";
                     }
                     else
                     {
-                        stragf = string.Empty + (ireverser) + "%";
+                        strreverserpercent = string.Empty + (ireverser) + "%";
                     }
-                    string strresu = "Reverser: " + stragf;
-                    GUI.Label(new Rect(m_cposx[1], m_cposy[1], reverserwidth, 20), strresu);
+                    string strreverser = "Reverser: " + strreverserpercent;
+                    GUI.Label(new Rect(m_cposx[1], m_cposy[1], reverserwidth, 20), strreverser);
 
                     w = reverserwidth - gapwidth;
                     m_reverserslidervalue = GUI.HorizontalSlider(
@@ -4158,9 +4157,9 @@ public class ScenarioControlScript : MonoBehaviour {
     {
         if(m_traceon)
         {
-            using(StreamWriter watconf = new StreamWriter("trace_u3d.txt"))
+            using(StreamWriter tracefile = new StreamWriter("trace_u3d.txt"))
             {
-                watconf.Write(m_tracestring.ToString());
+                tracefile.Write(m_tracestring.ToString());
             }
         }
     }

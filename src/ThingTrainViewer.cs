@@ -264,9 +264,9 @@ public class ThingTrainViewer : Thing
 		for(int i=0; i<m_thingcomponents.Length; i++)
 		{
 			
-			ThingComponentViewer tmnrc = m_thingcomponents[i];
-			double distancefromfront = Math.Abs(tmnrc.m_distancefromfront);
-			int nnode_T_UTM_RY_HEADING = tmnrc.m_nnode_T_UTM_RY_HEADING;
+			ThingComponentViewer component = m_thingcomponents[i];
+			double distancefromfront = Math.Abs(component.m_distancefromfront);
+			int nnode_T_UTM_RY_HEADING = component.m_nnode_T_UTM_RY_HEADING;
 			
 			double xold = m_trainstatevmanual[i,0];
 			double yold = m_trainstatevmanual[i,1];
@@ -275,8 +275,8 @@ public class ThingTrainViewer : Thing
 			double rzslewold = m_trainstatevmanual[i,21];
 			double tenderrotationold = m_trainstatevmanual[i,8];
 			double rxrotationold = m_trainstatevmanual[i,4];
-			double rzrotationold = m_trainstatevmanual[i,5];
-			double sxold = m_trainstatevmanual[i,6];
+			double sxold = m_trainstatevmanual[i,5];
+			double syold = m_trainstatevmanual[i,6];
 			double szold = m_trainstatevmanual[i,7];
 			double drivingwheelsrotationold = m_trainstatevmanual[i,10];
 			
@@ -287,54 +287,54 @@ public class ThingTrainViewer : Thing
 			double[] xyzh = null;
 			if(srequired >= 0)
 			{
-				if(tmnrc.m_nbogies == 0)
+				if(component.m_nbogies == 0)
 				{
 					xyzh = m_trainroute.getPosition(srequired, threshold);
 				}
 				else
 				{
-					xyzh = m_trainroute.getBogiePosition(srequired, tmnrc.m_bogieoffset0, tmnrc.m_bogieoffset1);
+					xyzh = m_trainroute.getBogiePosition(srequired, component.m_bogieoffset0, component.m_bogieoffset1);
 				}
 			}
 			else
 			{//down train
 				
-				if(tmnrc.m_nbogies == 0)
+				if(component.m_nbogies == 0)
 				{
 					xyzh = m_trainroute.getPositionDownTrain(Math.Abs(srequired), threshold);
 				}
 				else
 				{
-					xyzh = m_trainroute.getBogiePositionDownTrain(Math.Abs(srequired), tmnrc.m_bogieoffset0, tmnrc.m_bogieoffset1);
+					xyzh = m_trainroute.getBogiePositionDownTrain(Math.Abs(srequired), component.m_bogieoffset0, component.m_bogieoffset1);
 				}
 			}
 			double x = xyzh[0];
 			double y = xyzh[1];
 			double z = xyzh[2];
 			double heading = xyzh[3];
-			double vdrivingwheels = vt*tmnrc.m_Kdrivingwheels;
+			double vdrivingwheels = vt*component.m_Kdrivingwheels;
 			
 			double tenderrotationmanual = tenderrotationold;
-			double heading360 = rxrotationold;
-			double pitchmanual = rzrotationold;
-			double xmanual = sxold;
-			double ymanual = szold;
+			double rxrotationmanual = rxrotationold;
+			double sxmanual = sxold;
+			double symanual = syold;
+			double szmanual = szold;
 			
-			double leadingbogierotylocal = 0;
-			double leadingbogierotxlocal = 0;
+			double rotybogie1 = 0;
+			double rotybogie2 = 0;
 			double rzslewmanual = 0;
-			double leadingbogiecentreofmass = 0;
+			double curvature = 0;
 			// Bogied vehicles return 7 values (bogie turns at 4 and 5, slew at 6); others return 6
 			// with the curvature at 4 and the pitch at 5.
-			if(tmnrc.m_nbogies != 0)
+			if(component.m_nbogies != 0)
 			{
-				leadingbogierotylocal = xyzh[4];
-				leadingbogierotxlocal = xyzh[5];
+				rotybogie1 = xyzh[4];
+				rotybogie2 = xyzh[5];
 				rzslewmanual = xyzh[6];
 			}
 			else 
 			{
-				leadingbogiecentreofmass = xyzh[4];
+				curvature = xyzh[4];
 				rzslewmanual = xyzh[5];
 			}
 			// Slew is mirrored on the reversed arcs because the heading there has been turned by
@@ -344,10 +344,10 @@ public class ThingTrainViewer : Thing
 				rzslewmanual = -rzslewmanual;
 			}
 			
-			if(tmnrc.m_tenderdistancefromfront != 0) //part of a tender
+			if(component.m_tenderdistancefromfront != 0) //part of a tender
 			{//tender rotation
 				
-				double tenderdistancefromfront = Math.Abs(tmnrc.m_tenderdistancefromfront);
+				double tenderdistancefromfront = Math.Abs(component.m_tenderdistancefromfront);
 				// A tender offset past the train-space length ends the whole update, so the
 				// components after this one are not moved this step.
 				if(tenderdistancefromfront > m_trainroute.m_Strainspace)
@@ -355,8 +355,8 @@ public class ThingTrainViewer : Thing
 					return;
 				}
 				double heightoftenderbogie = 4;
-				double senderrequired = smanual - tenderdistancefromfront;
-				double[] xyzht = m_trainroute.getPosition(senderrequired, heightoftenderbogie);
+				double stenderrequired = smanual - tenderdistancefromfront;
+				double[] xyzht = m_trainroute.getPosition(stenderrequired, heightoftenderbogie);
 				
 				double tenderrotationxold = m_trainstatevmanual[i,14];
 				double tenderrotationyold = m_trainstatevmanual[i,15];
@@ -367,7 +367,7 @@ public class ThingTrainViewer : Thing
 				// at the tender bogie point.
 				double tenderrotationzmanual = heading - xyzht[3];
 
-				m_scenarioviewer.instant_node_t_ry_u3d_reverse(tmnrc.m_nnode_tenderrotation, tenderrotationxold, tenderrotationyold, tenderrotationzold, tenderrotationzmanual);
+				m_scenarioviewer.instant_node_t_ry_u3d_reverse(component.m_nnode_tenderrotation, tenderrotationxold, tenderrotationyold, tenderrotationzold, tenderrotationzmanual);
 			}
 			
 			double drivingwheelsrotationmanual = 0;
@@ -381,48 +381,48 @@ public class ThingTrainViewer : Thing
 				drivingwheelsrotationmanual = drivingwheelsrotationold + vdrivingwheels;
 			}
 			
-			if(tmnrc.m_nnode_trailingwheels > -1)
+			if(component.m_nnode_trailingwheels > -1)
 			{
 				double trailingwheelsrotationold = m_trainstatevmanual[i,11];
-				double vtrailingwheels = -vt*tmnrc.m_Ktrailingwheels;
+				double vtrailingwheels = -vt*component.m_Ktrailingwheels;
 				double trailingwheelsrotationmanual = trailingwheelsrotationold + vtrailingwheels;
 				m_trainstatevmanual[i,11] = trailingwheelsrotationmanual;
 				
-				m_scenarioviewer.instant_node_rx(tmnrc.m_nnode_trailingwheels, trailingwheelsrotationmanual);
+				m_scenarioviewer.instant_node_rx(component.m_nnode_trailingwheels, trailingwheelsrotationmanual);
 			}
 			
-			if(tmnrc.m_nnode_leadingbogie > -1) //leading bogie always rotated manually and just yaw at the moment
+			if(component.m_nnode_leadingbogie > -1) //leading bogie always rotated manually and just yaw at the moment
 			{
-				ThingLocomotiveViewer tlv = (ThingLocomotiveViewer)tmnrc.m_thing;
-				double x0 = tmnrc.m_leadingbogieX;
-				double y0 = tmnrc.m_leadingbogieY;
+				ThingLocomotiveViewer tlv = (ThingLocomotiveViewer)component.m_thing;
+				double x0 = component.m_leadingbogieX;
+				double y0 = component.m_leadingbogieY;
 				double ry = 0;
 				// Curvature sign chooses the bogie swing limit: positive takes the minimum
 				// position, negative the maximum, and zero keeps it centred.
-				if(leadingbogiecentreofmass > 0)
+				if(curvature > 0)
 				{
 					ry = tlv.m_leadingwheelsbogiespositionmin;
 				}
-				else if(leadingbogiecentreofmass < 0)
+				else if(curvature < 0)
 				{
 					ry = tlv.m_leadingwheelsbogiespositionmax;
 				}
 				
-				m_scenarioviewer.instant_node_t_ry(tmnrc.m_nnode_leadingbogie, x0, y0, ry, 0);
+				m_scenarioviewer.instant_node_t_ry(component.m_nnode_leadingbogie, x0, y0, ry, 0);
 			}
 			
-			if(tmnrc.m_nnode_leadingwheels > -1)
+			if(component.m_nnode_leadingwheels > -1)
 			{
 				double leadingwheelsrotationold = m_trainstatevmanual[i,12];
 				
-				double vleadingwheels = -vt*tmnrc.m_Kleadingwheels;
+				double vleadingwheels = -vt*component.m_Kleadingwheels;
 				double leadingwheelsrotationmanual = leadingwheelsrotationold + vleadingwheels;
 				
 				m_trainstatevmanual[i,12] = leadingwheelsrotationmanual;
 				
-				m_scenarioviewer.instant_node_rx(tmnrc.m_nnode_leadingwheels, leadingwheelsrotationmanual);
+				m_scenarioviewer.instant_node_rx(component.m_nnode_leadingwheels, leadingwheelsrotationmanual);
 				
-				NodeRecordNew drivingnrn = nodetable.m_noderecords[tmnrc.m_nnode_leadingwheels];
+				NodeRecordNew drivingnrn = nodetable.m_noderecords[component.m_nnode_leadingwheels];
 				int numdrivennodes = drivingnrn.m_drivennodes.Length;
 				for(int j=0; j<numdrivennodes; j++)
 				{
@@ -458,16 +458,16 @@ public class ThingTrainViewer : Thing
 			m_trainstatevmanual[i,3] = heading;
 			m_trainstatevmanual[i,21] = rzslewmanual;
 			m_trainstatevmanual[i,8] = tenderrotationmanual;
-			m_trainstatevmanual[i,4] = heading360;
-			m_trainstatevmanual[i,5] = pitchmanual;
-			m_trainstatevmanual[i,6] = xmanual;
-			m_trainstatevmanual[i,7] = ymanual;
+			m_trainstatevmanual[i,4] = rxrotationmanual;
+			m_trainstatevmanual[i,5] = sxmanual;
+			m_trainstatevmanual[i,6] = symanual;
+			m_trainstatevmanual[i,7] = szmanual;
 			m_trainstatevmanual[i,10] = drivingwheelsrotationmanual;
 			
-			if(tmnrc.m_nbogies != 0)
+			if(component.m_nbogies != 0)
 			{
-				m_trainstatevmanual[i,19] = leadingbogierotylocal;
-				m_trainstatevmanual[i,20] = leadingbogierotxlocal;
+				m_trainstatevmanual[i,19] = rotybogie1;
+				m_trainstatevmanual[i,20] = rotybogie2;
 			}
 						
 			double utm_x = m_trainstatevmanual[i,0] - m_scenario.m_minUTM_x;
@@ -496,21 +496,21 @@ public class ThingTrainViewer : Thing
 			m_scenarioviewer.instant_node_t_utm_ry_heading(nnode_T_UTM_RY_HEADING, worldx, worldy, worldz, worldry);
 			
 			double rzslew = m_trainstatevmanual[i,21];
-			m_scenarioviewer.instant_node_rz(tmnrc.m_nnode_RZ, rzslew);
+			m_scenarioviewer.instant_node_rz(component.m_nnode_RZ, rzslew);
 						
 			double rxrotation = m_trainstatevmanual[i,4];
-			double rzrotation = m_trainstatevmanual[i,5];
-			double sx = m_trainstatevmanual[i,6];
+			double sx = m_trainstatevmanual[i,5];
+			double sy = m_trainstatevmanual[i,6];
 			double sz = m_trainstatevmanual[i,7];
-			m_scenarioviewer.instant_node_rx_s(tmnrc.m_nnode_RX_S, rxrotation, rzrotation, sx, sz);
+			m_scenarioviewer.instant_node_rx_s(component.m_nnode_RX_S, rxrotation, sx, sy, sz);
 
 			double drivingwheelsrotation = drivingwheelsrotationmanual;
 			
-			if(tmnrc.m_nnode_drivingwheels >= 0)
+			if(component.m_nnode_drivingwheels >= 0)
 			{
-				NodeRecordNew drivingnrn = nodetable.m_noderecords[tmnrc.m_nnode_drivingwheels];
+				NodeRecordNew drivingnrn = nodetable.m_noderecords[component.m_nnode_drivingwheels];
 				
-				m_scenarioviewer.instant_node_rx(tmnrc.m_nnode_drivingwheels, drivingwheelsrotation);
+				m_scenarioviewer.instant_node_rx(component.m_nnode_drivingwheels, drivingwheelsrotation);
 				
 				int numdrivennodes = drivingnrn.m_drivennodes.Length;
 				for(int j=0; j<numdrivennodes; j++)
@@ -539,10 +539,10 @@ public class ThingTrainViewer : Thing
 				}
 			}
 			
-			if(tmnrc.m_nbogies != 0)
+			if(component.m_nbogies != 0)
 			{
-				m_scenarioviewer.instant_node_ry_u3d_reverse(tmnrc.m_nnode_bogie1, leadingbogierotylocal);
-				m_scenarioviewer.instant_node_ry_u3d_reverse(tmnrc.m_nnode_bogie2, leadingbogierotxlocal);
+				m_scenarioviewer.instant_node_ry_u3d_reverse(component.m_nnode_bogie1, rotybogie1);
+				m_scenarioviewer.instant_node_ry_u3d_reverse(component.m_nnode_bogie2, rotybogie2);
 			}
 		}
 	}

@@ -277,13 +277,13 @@ public class TrainRouteViewer
 			hprev = headingbogie1;
 			h = headingbogie1;
 				
-			double dddxy = x - xbogie1;
-			double dddz = y - ybogie1;
-			double dddz_ = z - zbogie1;
-			double dxdy = Math.Sqrt(dddxy*dddxy + dddz*dddz);
+			double dx = x - xbogie1;
+			double dy = y - ybogie1;
+			double dz = z - zbogie1;
+			double dxdy = Math.Sqrt(dx*dx + dy*dy);
 			if(dxdy > 0)
 			{
-				finter = dddz_/dxdy;
+				finter = dz/dxdy;
 				pitch = Math.Atan(finter) * 180 / Math.PI;
 			}			
 		}
