@@ -479,7 +479,7 @@ public class ScenarioControlScript : MonoBehaviour {
                 for(int nkf = 0; nkf < nframes; nkf++)
                 {
                     scenario.m_stateweather[nkf, 2] = scenario.m_keyframes[nkf].m_visibility;
-                    scenario.m_stateweather[nkf, 3] = 0.0; //assume rainfall = 0.0
+                    scenario.m_stateweather[nkf, Thing.WEATHER_RAIN_VALUE] = 0.0; //assume rainfall = 0.0
                 }
             }
             else
@@ -744,7 +744,7 @@ public class ScenarioControlScript : MonoBehaviour {
             for(int nkf = 0; nkf < numkeyframes; nkf++)
             {
                 scenario.m_stateweather[nkf, 2] = scenario.m_keyframes[nkf].m_visibility;
-                scenario.m_stateweather[nkf, 3] = 0.0; //assume rainfall = 0.0
+                scenario.m_stateweather[nkf, Thing.WEATHER_RAIN_VALUE] = 0.0; //assume rainfall = 0.0
             }
             wdoubles = scenario.m_stateweather;
         }
@@ -803,7 +803,7 @@ public class ScenarioControlScript : MonoBehaviour {
         for(int nkf = 0; nkf < nframes; nkf++)
         {
             scenario.m_stateweather[nkf, 2] = scenario.m_keyframes[nkf].m_visibility;
-            scenario.m_stateweather[nkf, 3] = 0.0; //assume rainfall = 0.0
+            scenario.m_stateweather[nkf, Thing.WEATHER_RAIN_VALUE] = 0.0; //assume rainfall = 0.0
         }
         DebugPrintLn("Done ScenarioControlScript:loadStateWeatherDoublesFromURL");
     }
@@ -1797,8 +1797,8 @@ public class ScenarioControlScript : MonoBehaviour {
         int ikeyframe = (int)m_currentkeyframe;
         // Column 0 is wind speed in knots and column 1 wind heading; speed is turned into metres
         // per second below.
-        double windspeed = m_scenario.m_stateweather[ikeyframe, 0];//in kts from simulation
-        double windheading = m_scenario.m_stateweather[ikeyframe, 1];
+        double windspeed = m_scenario.m_stateweather[ikeyframe, Thing.WEATHER_WIND_SPEED];//in kts from simulation
+        double windheading = m_scenario.m_stateweather[ikeyframe, Thing.WEATHER_WIND_DIRECTION];
 
         for(int ithing = 0; ithing < m_scenario.m_thingtable.m_things.Count; ithing++)
         {
